@@ -155,7 +155,7 @@ intptr_t CreateFile(const char *name, uint32_t desired_access, uint32_t share, v
     MonoClass *file = mono_class_from_name(mono_get_corlib(), "System.IO", "File");
     int32_t mode = 3, file_access = 3, file_share = 3; /* Open, ReadWrite, ReadWrite */
     void *args[] = { mono_string_new(mono_domain_get(), name), &mode, &file_access, &file_share };
-    MonoObject *stream = access(name, F_OK) == 0 ? invoke(file, "Open", 4, NULL, args) : NULL;
+    MonoObject *stream = invoke(file, "Open", 4, NULL, args); /* NULL when File.Open throws */
     if (stream) {
         MonoObject *safe = invoke(mono_class_from_name(mono_get_corlib(), "System.IO", "FileStream"), "get_SafeFileHandle", 0, stream, NULL);
         MonoObject *raw = invoke(mono_class_from_name(mono_get_corlib(), "System.Runtime.InteropServices", "SafeHandle"), "DangerousGetHandle", 0, safe, NULL);

@@ -18,7 +18,7 @@ class HostForm : Form
     /// <summary>
     /// Counts connections and disconnections; a reading thread stops once it changes.
     /// </summary>
-    private int connection = 0;
+    private volatile int connection = 0;
 
     public HostForm()
     {
