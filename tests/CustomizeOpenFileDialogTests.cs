@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -88,6 +89,13 @@ namespace Tests
                 "4,06/01/2024 12:00:00,30.0",
                 "5,06/03/2024 12:00:00,40.0,30,10,90,80,20,12.0");
             Assert.Equal(new[] { "08:00:00 01 Jun 24", "0 Day 3 Hours", "24.5", "20.5", "22.33", "50", "40.5", "45.2" }, Texts(Preview(path)));
+
+            // A row with every field but a blank temperature is bad too, and is left out.
+            path = WriteFile("blank.csv", CsvHeader,
+                "1,06/01/2024 08:00:00,20.5,30,10,40,80,20,6.1",
+                "2,06/01/2024 09:00:00,22.0,30,10,50,80,20,11.2",
+                "3,06/01/2024 10:00:00,,30,10,45,80,20,12.0");
+            Assert.Equal(new[] { "08:00:00 01 Jun 24", "0 Day 1 Hour", "22.0", "20.5", "21.25", "50", "40", "45.0" }, Texts(Preview(path)));
         }
 
         [Fact]
@@ -95,15 +103,19 @@ namespace Tests
         {
             RegistryKey settings = Registry.CurrentUser.CreateSubKey(SettingsKey);
             object saved = settings.GetValue("TempUnit");
+            CultureInfo culture = CultureInfo.CurrentCulture;
             try
             {
                 settings.SetValue("TempUnit", "Fahrenheit");
+                // The file's values use a decimal point whatever the user's locale.
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
                 CustomizeOpenFileDialog.CustomizeOpenFileDialog preview = Preview(WriteMetaData('='));
                 Assert.Equal(new[] { "77.9", "64.4", "70.3" }, new ArraySegment<string>(Texts(preview), 2, 3));
                 Assert.Equal("Temperature (\u00B0F)", preview.Controls.Find("gbxTemperature", true)[0].Text);
             }
             finally
             {
+                CultureInfo.CurrentCulture = culture;
                 if (saved == null)
                 {
                     settings.DeleteValue("TempUnit", false);

@@ -77,7 +77,7 @@ namespace CustomizeOpenFileDialog
                 if (count > 1)
                 {
                     string[] dataParts = ParseDataInFile(filePath);
-                    // Null means an unrecognised format, so all eight labels are blanked.
+                    // Null means an unrecognised or unreadable file, so all eight labels are blanked.
                     if (dataParts == null)
                     {
                         lblStartedTime.Text = string.Empty;
@@ -122,6 +122,10 @@ namespace CustomizeOpenFileDialog
                         {
                             durationtime = iday.ToString(CultureInfo.GetCultureInfo("en-us")) + " Day " + ihr.ToString(CultureInfo.GetCultureInfo("en-us")) + " Hours";
                         }
+                        else if (iday > 1)
+                        {
+                            durationtime = iday.ToString(CultureInfo.GetCultureInfo("en-us")) + " Days " + ihr.ToString(CultureInfo.GetCultureInfo("en-us")) + " Hour";
+                        }
                         else
                         {
                             durationtime = iday.ToString(CultureInfo.GetCultureInfo("en-us")) + " Day " + ihr.ToString(CultureInfo.GetCultureInfo("en-us")) + " Hour";
@@ -143,11 +147,12 @@ namespace CustomizeOpenFileDialog
                         else
                         {
                             this.gbxTemperature.Text = "Temperature (°F)";
-                            // F = 1.8 × C + 32, e.g. 25.0 becomes 77.0. The "00.0" format pads to
-                            // two integer digits, so a result of 5.0 shows as "05.0".
-                            double maxTempInFahrenheit = 1.800 * Convert.ToDouble(dataParts[2].TrimStart('+', ' ', '0')) + 32;
-                            double minTempInFahrenheit = 1.800 * Convert.ToDouble(dataParts[3].TrimStart('+', ' ', '0')) + 32;
-                            double avgTempInFahrenheit = 1.800 * Convert.ToDouble(dataParts[4].TrimStart('+', ' ', '0')) + 32;
+                            // F = 1.8 × C + 32, e.g. 25.0 becomes 77.0. The values are read and
+                            // written with en-US rules. The "00.0" format pads to two integer digits,
+                            // so a result of 5.0 shows as "05.0".
+                            double maxTempInFahrenheit = 1.800 * Convert.ToDouble(dataParts[2].TrimStart('+', ' ', '0'), CultureInfo.GetCultureInfo("en-us")) + 32;
+                            double minTempInFahrenheit = 1.800 * Convert.ToDouble(dataParts[3].TrimStart('+', ' ', '0'), CultureInfo.GetCultureInfo("en-us")) + 32;
+                            double avgTempInFahrenheit = 1.800 * Convert.ToDouble(dataParts[4].TrimStart('+', ' ', '0'), CultureInfo.GetCultureInfo("en-us")) + 32;
                             lblMaxTemp.Text = maxTempInFahrenheit.ToString("00.0", CultureInfo.GetCultureInfo("en-us"));
                             lblMinTemp.Text = minTempInFahrenheit.ToString("00.0", CultureInfo.GetCultureInfo("en-us"));
                             lblAverageTemp.Text = avgTempInFahrenheit.ToString("00.0", CultureInfo.GetCultureInfo("en-us"));
@@ -169,7 +174,7 @@ namespace CustomizeOpenFileDialog
         /// <summary>
         /// Returns eight strings in the order start, duration, max/min/avg temperature, max/min/avg
         /// humidity. Returns null, after a message box, for an unrecognised first line. Other
-        /// exceptions are swallowed and whatever was filled so far is returned.
+        /// exceptions are swallowed and also give null.
         /// </summary>
         private string[] ParseDataInFile(string filename)
         {
@@ -235,10 +240,14 @@ namespace CustomizeOpenFileDialog
             }
             catch (Exception)
             {
+                DataParts = null;
             }
             finally
             {
-                Reader.Close();
+                if (Reader != null)
+                {
+                    Reader.Close();
+                }
             }
             return DataParts;
         }
@@ -335,7 +344,10 @@ namespace CustomizeOpenFileDialog
                                 invalidData = true;
                             }
 
-                            oDataTable.Rows.Add(oDataRow);
+                            if (!invalidData)
+                            {
+                                oDataTable.Rows.Add(oDataRow);
+                            }
                         }
                         else
                         {
@@ -354,6 +366,7 @@ namespace CustomizeOpenFileDialog
             }
             catch (Exception)
             {
+                Reader.Close();
             }
 
             // Three views over the same rows. The time view gives the start and end; the ascending
@@ -422,6 +435,7 @@ namespace CustomizeOpenFileDialog
                 if (subkeyObj != null)
                 {
                     object subkeyvalue = subkeyObj.GetValue("TempUnit");
+                    subkeyObj.Close();
                     if (subkeyvalue != null)
                     {
                         // An ordinal, case-sensitive string comparison, so the stored text must be
