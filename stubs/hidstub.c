@@ -123,15 +123,16 @@ int SetupDiEnumDeviceInterfaces(DeviceSet *set, uint32_t info, GUID *guid, uint3
     return 1;
 }
 
-/* Without a buffer large enough, fails and sets the required size; else fills DevicePath after
- * the four-byte size field. */
+/* Without a buffer large enough, or with a size field other than the header's size (a DWORD and
+ * one character: 8 bytes in a 64-bit process, 5 in a 32-bit one), fails and sets the required size;
+ * else fills DevicePath after the four-byte size field. */
 int SetupDiGetDeviceInterfaceDetail(DeviceSet *set, SP_DEVICE_INTERFACE_DATA *data, char *detail, uint32_t size, uint32_t *required, void *info)
 {
     const char *path = set->paths[data->Reserved];
     uint32_t need = 4 + (uint32_t)strlen(path) + 1;
     if (required)
         *required = need;
-    if (!detail || size < need)
+    if (!detail || size < need || *(int32_t *)detail != (sizeof(void *) == 8 ? 8 : 5))
         return 0;
     strcpy(detail + 4, path);
     return 1;

@@ -1,7 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using EL_USB_RT_USBLib;
@@ -23,6 +25,9 @@ namespace Tests
 
         [DllImport("libc")]
         private static extern int mkfifo(string path, uint mode);
+
+        [DllImport("libc")]
+        private static extern int readlink(string path, byte[] buffer, int size);
 
         private class HostForm : Form
         {
@@ -72,6 +77,15 @@ namespace Tests
         }
 
         /// <summary>
+        /// Counts this process's open files on the device, deleted or not.
+        /// </summary>
+        private int OpenHandles()
+        {
+            byte[] target = new byte[4096];
+            return Directory.GetFiles("/proc/self/fd").Count(fd => Encoding.UTF8.GetString(target, 0, Math.Max(0, readlink(fd, target, target.Length))).StartsWith(device));
+        }
+
+        /// <summary>
         /// Pumps the host form's messages until the condition holds or five seconds pass.
         /// </summary>
         private static void PumpUntil(Func<bool> condition)
@@ -101,15 +115,32 @@ namespace Tests
         public void PlugAndUnplugRaiseConnectedAndDisconnected()
         {
             PlugAndRegister();
+            // Another HID device's arrival searches again; the logger stays open once.
+            host.Usb.CheckForELUSBRTDevice();
+            Assert.Equal(1, OpenHandles());
+            Assert.Equal(1, connected);
 
             File.Delete(device);
             PumpUntil(() => disconnected == 1);
             Assert.Equal(1, disconnected);
+            Assert.Equal(0, OpenHandles());
 
             Plug();
             PumpUntil(() => connected == 2);
             Assert.Equal(2, connected);
             Assert.Equal(1, disconnected);
+        }
+
+        [Fact]
+        public void DeviceThatCannotBeOpenedIsNotConnected()
+        {
+            Plug();
+            // Another program holds the logger open with no sharing.
+            using (new FileStream(device, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                host.Usb.RegisterWindowsHandle(host.Handle);
+            }
+            Assert.Equal(0, connected);
         }
 
         [Fact]

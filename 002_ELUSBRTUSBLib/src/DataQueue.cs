@@ -78,7 +78,10 @@ namespace EL_USB_RT_USBLib
         {
             try
             {
-                _Queue.Clear();
+                lock (_Queue)
+                {
+                    _Queue.Clear();
+                }
             }
             catch (Exception ex)
             { 

@@ -29,11 +29,15 @@ namespace EL_USB_RT_USBLib
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            // The notification registration is released before base disposal. Every exception is
-            // swallowed, so disposal does not throw.
+            // The notification registration and the open device are released before base
+            // disposal. Every exception is swallowed, so disposal does not throw.
             try
             {
                 UnRegisterWindowsHandle();
+                if (disposing && (objUSBDevice != null))
+                {
+                    objUSBDevice.Dispose();
+                }
                 if (disposing && (components != null))
                 {
                     components.Dispose();
@@ -157,7 +161,7 @@ namespace EL_USB_RT_USBLib
         {
             try
             {
-                // This is captured before the search because the search overwrites objUSBDevice.
+                // This is captured before the search because the search may replace objUSBDevice.
                 bool bLastStatus = false;
                 if (objUSBDevice != null)
                 {
@@ -165,8 +169,22 @@ namespace EL_USB_RT_USBLib
                 }
 
                 // Each search creates a fresh device object, which opens the device and starts its
-                // background read.
-                objUSBDevice = ELUSBRTDevice.Find_ELUSBRT_Device(usb_vendor_id, usb_product_id);
+                // background read. While a device is already open, the fresh one is closed again and
+                // the open one, with the reports queued on it, is kept; once none is found, the open
+                // one is closed.
+                ELUSBRTDevice objFoundDevice = ELUSBRTDevice.Find_ELUSBRT_Device(usb_vendor_id, usb_product_id);
+                if (bLastStatus && (objFoundDevice != null))
+                {
+                    objFoundDevice.Dispose();
+                }
+                else
+                {
+                    if (bLastStatus)
+                    {
+                        objUSBDevice.Dispose();
+                    }
+                    objUSBDevice = objFoundDevice;
+                }
 
                 if (objUSBDevice != null)
                 {
