@@ -125,7 +125,6 @@ namespace EL_USB_RT_USBLib
         {
             try
             {
-                bool bSuccess = false;
                 hWindow = hWnd;
                 USB_Device_Notification_Handle = USBCoreApi.RegisterForUSBNotification(hWnd, guidUSBDevice);
                 CheckForELUSBRTDevice();
@@ -141,9 +140,7 @@ namespace EL_USB_RT_USBLib
         {
             try
             {
-                bool bSuccess = false;
-                bSuccess = USBCoreApi.UnregisterForUSBNotification(USB_Device_Notification_Handle);
-                return bSuccess;
+                return USBCoreApi.UnregisterForUSBNotification(USB_Device_Notification_Handle);
             }
             catch (Exception ex)
             {
@@ -324,8 +321,7 @@ namespace EL_USB_RT_USBLib
                     // This is a little-endian 16-bit value in tenths of a degree, offset by 200.
                     // For example, data[1]=0x4C and data[2]=0x09 give 0x094C = 2380, then 2380 *
                     // 0.1 - 200 = 38.0.
-                    tValue = (ushort)(data[1] + (ushort)(data[2] << 8));
-                    tValue = Convert.ToUInt16(tValue);
+                    tValue = (ushort)(data[1] + (data[2] << 8));
                     Temp = tValue * 0.1 - 200.0;
                     // Rounding removes binary error from the 0.1 multiply, so the value keeps one
                     // decimal place.
@@ -335,7 +331,7 @@ namespace EL_USB_RT_USBLib
                 {
                     byte tValue;
                     tValue = data[1];
-                    Humidity = (byte)Convert.ToUInt16(tValue);
+                    Humidity = tValue;
                     // The raw byte is halved, so 144 gives 72 and the result lies in 0 to 127.
                     Humidity = (byte)(Humidity >> 1);
                 }
@@ -570,8 +566,6 @@ namespace EL_USB_RT_USBLib
             {
                 DEV_BROADCAST_DEVICEINTERFACE objData;
 
-                bool bSuccess = false;
-
                 objData = new DEV_BROADCAST_DEVICEINTERFACE();
 
                 // The size must be set before the call, because the API rejects a header whose
@@ -595,9 +589,7 @@ namespace EL_USB_RT_USBLib
         {
             try
             {
-                bool bSuccess = false;
-                bSuccess = UnregisterDeviceNotification(hWnd);
-                return bSuccess;
+                return UnregisterDeviceNotification(hWnd);
             }
             catch (Exception ex)
             {
