@@ -107,11 +107,11 @@ namespace CustomizeOpenFileDialog
                             dataParts[1] = "00" + dataParts[1];
                         }
 
-                        string DurationTime = (dataParts[1]).ToString(CultureInfo.GetCultureInfo("en-us")).TrimStart(' ').Substring(0, 3);
+                        string DurationHours = (dataParts[1]).ToString(CultureInfo.GetCultureInfo("en-us")).TrimStart(' ').Substring(0, 3);
 
                         // 50 hours gives iday 2 and ihr 2, shown as "2 Days 2 Hours".
-                        int iday = Convert.ToInt16(DurationTime) / 24;
-                        int ihr = Convert.ToInt16(DurationTime) % 24;
+                        int iday = Convert.ToInt16(DurationHours) / 24;
+                        int ihr = Convert.ToInt16(DurationHours) % 24;
 
                         string durationtime = string.Empty;
                         if (iday > 1 && ihr > 1)
@@ -135,7 +135,7 @@ namespace CustomizeOpenFileDialog
 
                         // A true result keeps the stored Celsius values; false converts them to
                         // Fahrenheit. The setting is read again for each file.
-                        if (CheckForFahrenheit() == true)
+                        if (CheckForCelsius() == true)
                         {
                             this.gbxTemperature.Text = "Temperature (°C)";
                             // Strips a leading plus sign, spaces and zeros, so "+025.5" shows as
@@ -278,7 +278,7 @@ namespace CustomizeOpenFileDialog
             oDataColumn = new DataColumn("Humidity", typeof(float));
             oDataTable.Columns.Add(oDataColumn);
 
-            float Temperature;
+            float Value;
             float minTemp = 0;
             float maxTemp = 0;
             float avgTemp = 0;
@@ -314,9 +314,9 @@ namespace CustomizeOpenFileDialog
 
                             if (DataParts[2].ToString() != "")
                             {
-                                if (float.TryParse(DataParts[2].ToString(), NumberStyles.Any, CultureInfo.GetCultureInfo("en-us"), out Temperature))
+                                if (float.TryParse(DataParts[2].ToString(), NumberStyles.Any, CultureInfo.GetCultureInfo("en-us"), out Value))
                                 {
-                                    oDataRow[1] = Temperature;
+                                    oDataRow[1] = Value;
                                 }
                                 else
                                 {
@@ -330,9 +330,9 @@ namespace CustomizeOpenFileDialog
 
                             if (DataParts[5].ToString() != "")
                             {
-                                if (float.TryParse(DataParts[5].ToString(), NumberStyles.Any, CultureInfo.GetCultureInfo("en-us"), out Temperature))
+                                if (float.TryParse(DataParts[5].ToString(), NumberStyles.Any, CultureInfo.GetCultureInfo("en-us"), out Value))
                                 {
-                                    oDataRow[2] = Temperature;
+                                    oDataRow[2] = Value;
                                 }
                                 else
                                 {
@@ -425,7 +425,7 @@ namespace CustomizeOpenFileDialog
         /// Reads TempUnit under the current user's Settings key. "Celcius", a missing key or value,
         /// or any other text gives true. "Fahrenheit" gives false, and so does any registry error.
         /// </summary>
-        private bool CheckForFahrenheit()
+        private bool CheckForCelsius()
         {
             try
             {
